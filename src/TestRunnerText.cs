@@ -8,7 +8,7 @@ namespace RalsaBex.QA.UnitTestFramework
 	/// <summary>
 	/// Summary description for TestRunnerText.
 	/// </summary>
-	public class TestRunnerText : TestListener
+	public class TestRunnerText : TestListener, TestRunner
 	{
 		private long startTime;
 		private ArrayList results = new ArrayList();
