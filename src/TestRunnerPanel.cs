@@ -497,8 +497,7 @@ namespace RalsaBex.QA.UnitTestFramework {
 		#endregion
 
         private void runSelected_Click(object sender, System.EventArgs e) {
-            System.Threading.Thread th = new System.Threading.Thread(new System.Threading.ThreadStart(this.RunSelectedProc));
-            th.Start();
+            RunSelectedProc();
         }
         private void RunSelectedProc() {
             ResetCounters();
@@ -665,8 +664,7 @@ namespace RalsaBex.QA.UnitTestFramework {
 		}
 
 		private void runTestsMI_Click(object sender, System.EventArgs e) {
-			System.Threading.Thread th = new System.Threading.Thread(new System.Threading.ThreadStart(this.RunTestsMIProc));
-			th.Start();
+			RunTestsMIProc();
 		}
 		private void RunTestsMIProc() {
 			ResetCounters();
