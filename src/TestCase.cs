@@ -11,7 +11,7 @@ namespace RalsaBex.QA.UnitTestFramework
 	public class TestCase
 	{
 		/// <summary>
-		/// Set to stop a run before the next method; whoever reads it clears it.
+		/// Set to stop a run before the next method; the panel's run loops clear it afterwards.
 		/// </summary>
 		public static bool StoppingFlag = false;
 
