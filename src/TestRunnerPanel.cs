@@ -64,7 +64,7 @@ namespace RalsaBex.QA.UnitTestFramework {
 			treeView1.SuspendLayout();
 			foreach(TestCase testCase in suite.CaseList) {
 				string name = testCase.Name;
-				if(!name.StartsWith(commonPrefix)) continue;
+				if(commonPrefix.Length>0 && !name.StartsWith(commonPrefix+".")) continue;
 				// Skips the prefix and the dot after it. With prefix "A.B", the name "A.B.C.D"
 				// becomes "C.D": C becomes a folder node and D the case node.
 				if(commonPrefix.Length>0) name = name.Substring(commonPrefix.Length+1);
@@ -502,7 +502,9 @@ namespace RalsaBex.QA.UnitTestFramework {
         private void RunSelectedProc() {
             ResetCounters();
             RefreshTree();
-			int repeats = int.Parse(repeatsTbox.Text);
+			// Text that is not a number counts as one run, the default.
+			int repeats;
+			if(!int.TryParse(repeatsTbox.Text,out repeats)) repeats=1;
 			for(int i=0;i<repeats;i++) {
 				// RefreshTree has just recomputed the colours from the selection, so Gray here
 				// reliably means nothing below is enabled.
@@ -552,7 +554,7 @@ namespace RalsaBex.QA.UnitTestFramework {
 			cfg.winLeft = this.Left;
 			cfg.winWidth = this.Width;
 			cfg.winHeight = this.Height;
-			cfg.repeats = int.Parse(repeatsTbox.Text);
+			if(!int.TryParse(repeatsTbox.Text,out cfg.repeats)) cfg.repeats=1;
 			cfg.expandedCases = new ArrayList();
 			cfg.enabledTests = new ArrayList();
 			foreach(TestCase testCase in suite.CaseList) {
@@ -635,9 +637,8 @@ namespace RalsaBex.QA.UnitTestFramework {
 			public void Save(TestRunnerPanel panel) {
 				XmlSerializer serializer = new XmlSerializer(typeof(PanelConfig));
 				// The path is relative to the current working directory.
-				StreamWriter output = new StreamWriter(cfgFile);
-				serializer.Serialize(output,this);
-				output.Close();
+				using(StreamWriter output = new StreamWriter(cfgFile))
+					serializer.Serialize(output,this);
 			}
 			/// <summary>
 			/// Any failure to open or parse the file gives the defaults: one repeat, no bounds and
@@ -671,7 +672,9 @@ namespace RalsaBex.QA.UnitTestFramework {
 			TreeNode node = treeView1.SelectedNode;
 			if(node==null) return;
 			RefreshNode(node);
-			int repeats = int.Parse(repeatsTbox.Text);
+			// Text that is not a number counts as one run, the default.
+			int repeats;
+			if(!int.TryParse(repeatsTbox.Text,out repeats)) repeats=1;
 			for(int i=0;i<repeats;i++) {
 				RunSelectedNode(node);
 				if(TestCase.StoppingFlag) {

@@ -19,6 +19,7 @@ namespace RalsaBex.QA.UnitTestFramework
 
 		public virtual void Run(TestSuite suite)
 		{			
+			results.Clear();
 			// Only selected cases run; unselected cases add nothing to the results list, so they
 			// are absent from the summary.
 			foreach(TestCase testCase in suite.CaseList)

@@ -185,6 +185,22 @@ namespace RalsaBex.QA.UnitTestFramework.Tests
 		}
 
 		[Fact]
+		public void RepeatsThatAreNotANumberRunOnceAndAreSavedAsOne()
+		{
+			Show(Suite(), delegate(TestRunnerPanel panel)
+			{
+				Find(panel, "repeatsTbox").Text = "";
+				Click(panel, "runSelected");
+				AssertCounters(panel, "3", "1");
+				Find(panel, "repeatsTbox").Text = "x";
+			});
+			Show(Suite(), delegate(TestRunnerPanel panel)
+			{
+				Assert.Equal("1", Find(panel, "repeatsTbox").Text);
+			});
+		}
+
+		[Fact]
 		public void CloseSavesTheSettingsThatTheNextPanelRestores()
 		{
 			Show(Suite(), delegate(TestRunnerPanel panel)
