@@ -426,6 +426,13 @@ namespace RalsaBex.QA.UnitTestFramework {
 			if(t>1000) totalTimeLabel.Text = t.ToString("f1");
 			else totalTimeLabel.Text = t.ToString("f3");
 		}
+		/// <summary>
+		/// The Repeats box as a number. Text that is not a number counts as one run, the default.
+		/// </summary>
+		private int Repeats() {
+			int repeats;
+			return int.TryParse(repeatsTbox.Text,out repeats) ? repeats : 1;
+		}
         private void ResetCounters() {
             totalTime = 0;
             passedCnt = 0;
@@ -502,9 +509,7 @@ namespace RalsaBex.QA.UnitTestFramework {
         private void RunSelectedProc() {
             ResetCounters();
             RefreshTree();
-			// Text that is not a number counts as one run, the default.
-			int repeats;
-			if(!int.TryParse(repeatsTbox.Text,out repeats)) repeats=1;
+			int repeats = Repeats();
 			for(int i=0;i<repeats;i++) {
 				// RefreshTree has just recomputed the colours from the selection, so Gray here
 				// reliably means nothing below is enabled.
@@ -554,7 +559,7 @@ namespace RalsaBex.QA.UnitTestFramework {
 			cfg.winLeft = this.Left;
 			cfg.winWidth = this.Width;
 			cfg.winHeight = this.Height;
-			if(!int.TryParse(repeatsTbox.Text,out cfg.repeats)) cfg.repeats=1;
+			cfg.repeats = Repeats();
 			cfg.expandedCases = new ArrayList();
 			cfg.enabledTests = new ArrayList();
 			foreach(TestCase testCase in suite.CaseList) {
@@ -672,9 +677,7 @@ namespace RalsaBex.QA.UnitTestFramework {
 			TreeNode node = treeView1.SelectedNode;
 			if(node==null) return;
 			RefreshNode(node);
-			// Text that is not a number counts as one run, the default.
-			int repeats;
-			if(!int.TryParse(repeatsTbox.Text,out repeats)) repeats=1;
+			int repeats = Repeats();
 			for(int i=0;i<repeats;i++) {
 				RunSelectedNode(node);
 				if(TestCase.StoppingFlag) {
