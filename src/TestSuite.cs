@@ -18,10 +18,10 @@ namespace RalsaBex.QA.UnitTestFramework
 
 		public void SelectAllCases(bool selected)
 		{
-			foreach(TestCase case1 in caseList)
+			foreach(TestCase testCase in caseList)
 			{
-				case1.Selected = selected;
-				foreach(TestMethod testMethod in case1.TestList)
+				testCase.Selected = selected;
+				foreach(TestMethod testMethod in testCase.TestList)
 				{
 					testMethod.Selected = selected;
 				}
@@ -37,14 +37,14 @@ namespace RalsaBex.QA.UnitTestFramework
 
 		public void SelectCase(string name)
 		{
-			foreach(TestCase case1 in caseList)
+			foreach(TestCase testCase in caseList)
 			{
 				// Matches on the trailing name after a dot, so a short class name is enough; only
 				// the first matching case is selected.
-				if(case1.Name.EndsWith("."+name))
+				if(testCase.Name.EndsWith("."+name))
 				{
-					case1.Selected = true;
-					foreach(TestMethod testMethod in case1.TestList)
+					testCase.Selected = true;
+					foreach(TestMethod testMethod in testCase.TestList)
 					{
 						testMethod.Selected = true;
 					}
