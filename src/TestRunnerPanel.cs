@@ -422,7 +422,7 @@ namespace RalsaBex.QA.UnitTestFramework {
 			failedCntLabel.Text = failedCnt.ToString();
 			// totalTime is in milliseconds. 1500 shows as "1.500"; above 1000 seconds one decimal
 			// is enough, so 1234567 shows as "1234.6".
-			double t = (double)totalTime/1000.0;
+			double t = totalTime/1000.0;
 			if(t>1000) totalTimeLabel.Text = t.ToString("f1");
 			else totalTimeLabel.Text = t.ToString("f3");
 		}
@@ -721,20 +721,20 @@ namespace RalsaBex.QA.UnitTestFramework {
 		/// true if anything below failed.
 		/// </summary>
 		private bool SelectFailedMethods(TreeNode node) {
-			bool flag=false;
+			bool anyFailed=false;
 			if (node.Tag==null) {
                 foreach (TreeNode child in node.Nodes)
-                    if (SelectFailedMethods(child)) flag = true;
+                    if (SelectFailedMethods(child)) anyFailed = true;
 			} else {
 				foreach(TreeNode child in node.Nodes) 
 					if(child.ForeColor.Equals(Color.Red)) {
 						(child.Tag as TestMethod).Selected=true;
-						flag=true;
+						anyFailed=true;
 					} else 
 						(child.Tag as TestMethod).Selected=false;
             }
-			if(!flag) node.Collapse();
-			return flag;
+			if(!anyFailed) node.Collapse();
+			return anyFailed;
 		}
 
 		private void selectFailedBtn_Click(object sender, System.EventArgs e) {
